@@ -324,8 +324,8 @@ namespace Discover
                             {
                                 foreach (var x in TableCommand.TableCommandMap)
                                 {
-                                    (sender as BackgroundWorker).ReportProgress((++_progressValue * 100) / kount, tableName);
                                     tableName = x.Key;
+                                    (sender as BackgroundWorker).ReportProgress((++_progressValue * 100) / kount, tableName);
                                     // Per-case queries take the solution key as {0} and the case
                                     // id as {1}.
                                     xmlCopier.TransferData(srcConn, targetConn, tableName, String.Format(x.Value, kvp.Key, caseId));
