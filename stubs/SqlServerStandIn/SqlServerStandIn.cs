@@ -175,9 +175,8 @@ namespace Stubs
             DataSet database;
             _databases.TryGetValue(name, out database);
 
-            byte[] nameBytes = Encoding.Unicode.GetBytes(name);
             w.Write((byte)0xE3);
-            w.Write((ushort)(3 + nameBytes.Length));
+            w.Write((ushort)(3 + name.Length * 2));
             w.Write((byte)1);
             WriteBVarchar(w, name);
             w.Write((byte)0);
