@@ -145,7 +145,13 @@ namespace Discover
         /// </param>
         private void CboTargetDatabase_DropDownOpened(object sender, EventArgs e)
         {
-            // Requires a server to be selected.
+            // Requires a server to be selected. The default server set as text at load selects
+            // nothing, so nothing is listed until a server is picked.
+            if (cboTargetServer.SelectedValue == null)
+            {
+                return;
+            }
+
             _targetDatabaseDictionary = this.TargetConnections[cboTargetServer.SelectedValue.ToString()];
             if (cboTargetServer.Text == this.SourceServer)
             {
@@ -281,9 +287,10 @@ namespace Discover
         {
             SqlCopy xmlCopier = new SqlCopy();
 
-            // Step total for the percentage: 5 cases over all solutions, with 4 root and 6
-            // per-case tables, gives 5 * (4 + 6) = 50 steps.
-            int kount = SourceSolnCaseId.Values.Sum(x => x.Count) * (TableCommand.TableCommandMapRoot.Count + TableCommand.TableCommandMap.Count);
+            // Step total for the percentage: root tables run once per solution and per-case tables
+            // once per case, so 2 solutions with 5 cases, 4 root and 6 per-case tables give
+            // 2 * 4 + 5 * 6 = 38 steps.
+            int kount = SourceSolnCaseId.Count * TableCommand.TableCommandMapRoot.Count + SourceSolnCaseId.Values.Sum(x => x.Count) * TableCommand.TableCommandMap.Count;
             // Writing the field directly skips the ProgressValue setter, so no PropertyChanged is
             // raised.
             _progressValue = 0;
