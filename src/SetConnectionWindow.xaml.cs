@@ -46,8 +46,14 @@ namespace Discover
         private async void AwaitServerList()
         {
            // Runs discovery off the UI thread so the dialog opens without waiting for the server
-           // list.
-           await Task.Run(() => { RefreshServerList(); });
+           // list. A failure leaves the list unloaded, so the drop-down lists again when opened.
+           try
+           {
+               await Task.Run(() => { RefreshServerList(); });
+           }
+           catch (Exception)
+           {
+           }
         }
         private void CboServerList_DropDownOpened(object sender, EventArgs e)
         {
@@ -66,8 +72,11 @@ namespace Discover
         private void RefreshServerList()
         {
             var ds = DataSourceFactory.GetDataProvider("");
-            ServerList = ds.GetVisibleServerList();
-            ServerList.Sort();
+            // Sorted before it replaces ServerList, which the UI thread may show while the
+            // startup discovery still runs.
+            var serverList = ds.GetVisibleServerList();
+            serverList.Sort();
+            ServerList = serverList;
         }
 
         private void Refresh_Click(object sender, RoutedEventArgs e)
