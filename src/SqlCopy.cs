@@ -11,8 +11,7 @@ namespace Discover
             string CommandText)
         {
             bool Succeeded = true;
-            SqlCommand myCommand = new SqlCommand(CommandText, SourceConnection);
-
+            using (SqlCommand myCommand = new SqlCommand(CommandText, SourceConnection))
             using (SqlDataReader reader = myCommand.ExecuteReader())
             {
                 // An empty result never opens a bulk copy, so a table with no rows for this
