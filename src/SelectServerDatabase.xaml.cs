@@ -285,12 +285,12 @@ namespace Discover
         /// </param>
         private void PushData(object sender, DoWorkEventArgs e)
         {
-            SqlCopy xmlCopier = new SqlCopy();
+            SqlCopy sqlCopier = new SqlCopy();
 
             // Step total for the percentage: root tables run once per solution and per-case tables
             // once per case, so 2 solutions with 5 cases, 4 root and 6 per-case tables give
             // 2 * 4 + 5 * 6 = 38 steps.
-            int kount = SourceSolnCaseId.Count * TableCommand.TableCommandMapRoot.Count + SourceSolnCaseId.Values.Sum(x => x.Count) * TableCommand.TableCommandMap.Count;
+            int stepCount = SourceSolnCaseId.Count * TableCommand.TableCommandMapRoot.Count + SourceSolnCaseId.Values.Sum(x => x.Count) * TableCommand.TableCommandMap.Count;
             // Writing the field directly skips the ProgressValue setter, so no PropertyChanged is
             // raised.
             _progressValue = 0;
@@ -318,9 +318,9 @@ namespace Discover
                                 try
                                 {
                                     tableName = x.Key;
-                                    (sender as BackgroundWorker).ReportProgress((++_progressValue * 100) / kount, tableName);
+                                    (sender as BackgroundWorker).ReportProgress((++_progressValue * 100) / stepCount, tableName);
                                     // Root queries take the solution key as {0}.
-                                    xmlCopier.TransferData(srcConn, targetConn, tableName, String.Format(x.Value, kvp.Key.ToString()));
+                                    sqlCopier.TransferData(srcConn, targetConn, tableName, String.Format(x.Value, kvp.Key.ToString()));
                                 }
                                 catch (Exception)
                                 {
@@ -332,10 +332,10 @@ namespace Discover
                                 foreach (var x in TableCommand.TableCommandMap)
                                 {
                                     tableName = x.Key;
-                                    (sender as BackgroundWorker).ReportProgress((++_progressValue * 100) / kount, tableName);
+                                    (sender as BackgroundWorker).ReportProgress((++_progressValue * 100) / stepCount, tableName);
                                     // Per-case queries take the solution key as {0} and the case
                                     // id as {1}.
-                                    xmlCopier.TransferData(srcConn, targetConn, tableName, String.Format(x.Value, kvp.Key, caseId));
+                                    sqlCopier.TransferData(srcConn, targetConn, tableName, String.Format(x.Value, kvp.Key, caseId));
                                 }
                             }
                         }
@@ -371,10 +371,10 @@ namespace Discover
                 this.SourceSolnCaseId.Values.Sum(x => x.Count));
             tbPushStatus.Text = "";
 
-            var b = new SqlConnectionStringBuilder(this.SourceConnectionString);
+            var connStrBuilder = new SqlConnectionStringBuilder(this.SourceConnectionString);
             // The source database name is taken from Initial Catalog. It is used to hide that
             // database when the target server equals the source server.
-            _sourceDatabase = b.InitialCatalog;
+            _sourceDatabase = connStrBuilder.InitialCatalog;
         }
     }
 }
