@@ -10,7 +10,6 @@ namespace Discover
             string Tablename,
             string CommandText)
         {
-            bool Succeeded = true;
             using (SqlCommand myCommand = new SqlCommand(CommandText, SourceConnection))
             using (SqlDataReader reader = myCommand.ExecuteReader())
             {
@@ -29,7 +28,7 @@ namespace Discover
                 }
             }
 
-            return Succeeded;
+            return true;
         }
     }
 }
