@@ -150,7 +150,6 @@ namespace Discover
             get
             {
                 var connStrBuilder = new SqlConnectionStringBuilder();
-                connStrBuilder.Pooling = false;
                 connStrBuilder.InitialCatalog = "Master";
                 connStrBuilder.DataSource = cboServerList.Text;
                 connStrBuilder.UserID = ServerCredentials.Username;
@@ -241,11 +240,11 @@ namespace Discover
         {
             UpdateButtonStatus();
             // Emptying the server clears the database list and disables it.
-            if (String.IsNullOrEmpty(cboServerList.Text.ToString()))
+            if (String.IsNullOrEmpty(cboServerList.Text))
             {
                 cboDatabases.ItemsSource = null;
             }
-            if (!String.IsNullOrEmpty(cboServerList.Text.ToString()) && cboServerList.Text.Length >= 1)
+            if (!String.IsNullOrEmpty(cboServerList.Text) && cboServerList.Text.Length >= 1)
             {
                 cboDatabases.IsEnabled = true;
             }
