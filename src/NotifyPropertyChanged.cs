@@ -9,7 +9,7 @@ namespace Discover
     public class NotifyPropertyChanged : INotifyPropertyChanged
     {
         /// <summary>
-        ///  Provides implementation of INopropertychanged interface</summary>
+        ///  Provides implementation of INotifyPropertyChanged interface</summary>
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
